@@ -1,0 +1,47 @@
+using System;
+using Resto.Front.Api;
+using Serilog.Core;
+using Serilog.Events;
+
+namespace Plugin.LogEventSinks
+{
+	public class IikoSink : ILogEventSink
+	{
+		private readonly IFormatProvider _formatProvider;
+
+		public IikoSink(IFormatProvider formatProvider)
+		{
+			_formatProvider = formatProvider;
+		}
+
+		/// <summary>
+		/// Error maps to Error, keeping the exception when present; Information maps to Info; every
+		/// other level, including Debug and Fatal, falls through to Warn.
+		/// </summary>
+		public void Emit(LogEvent logEvent)
+		{
+			var message = logEvent.RenderMessage(_formatProvider);
+
+			if (logEvent.Level == LogEventLevel.Error
+				&& logEvent.Exception != null)
+			{
+				PluginContext.Log.Error(message, logEvent.Exception);
+				return;
+			}
+
+			if (logEvent.Level == LogEventLevel.Error)
+			{
+				PluginContext.Log.Error(message);
+				return;
+			}
+
+			if (logEvent.Level == LogEventLevel.Information)
+			{
+				PluginContext.Log.Info(message);
+				return;
+			}
+			
+			PluginContext.Log.Warn(message);
+		}
+	}
+}
