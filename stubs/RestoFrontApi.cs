@@ -57,7 +57,6 @@ namespace Resto.Front.Api
 
 namespace Resto.Front.Api.Attributes
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class PluginLicenseModuleIdAttribute : Attribute
     {
         public PluginLicenseModuleIdAttribute(int moduleId)
