@@ -62,43 +62,43 @@ namespace Plugin
                 .Enrich.WithProperty("SourceName", SourceName, false)
                 .Enrich.WithProperty("ReleaseVersion", ReleaseVersion, false)
                 .Enrich.WithProperty("ReleaseType", ReleaseType, false)
-                .WriteTo.Sentry(item =>
+                .WriteTo.Sentry(options =>
                     {
-                        item.Dsn = SentryDsn;
-                        item.SendDefaultPii = true;
-                        item.StackTraceMode = StackTraceMode.Enhanced;
-                        item.MaxBreadcrumbs = 200;
-                        item.Environment = ReleaseType;
-                        item.Release = ReleaseVersion;
+                        options.Dsn = SentryDsn;
+                        options.SendDefaultPii = true;
+                        options.StackTraceMode = StackTraceMode.Enhanced;
+                        options.MaxBreadcrumbs = 200;
+                        options.Environment = ReleaseType;
+                        options.Release = ReleaseVersion;
                         // Information and above become breadcrumbs, while only Warning and above
                         // are sent to Sentry as events.
-                        item.MinimumBreadcrumbLevel = LogEventLevel.Information;
-                        item.MinimumEventLevel = LogEventLevel.Warning;
+                        options.MinimumBreadcrumbLevel = LogEventLevel.Information;
+                        options.MinimumEventLevel = LogEventLevel.Warning;
                         // Tags are read once when the logger is built, so the terminal and
                         // restaurant details must already be available from the host at that
                         // point.
-                        AddIikoTags(item);
+                        AddIikoTags(options);
                     })
                 .WriteTo.IikoSink()
                 .CreateLogger();
         }
 
-        private static void AddIikoTags(SentrySerilogOptions item)
+        private static void AddIikoTags(SentrySerilogOptions options)
         {
             var terminal = PluginContext.Operations.GetHostTerminal();
             // A missing terminal, group or restaurant adds a null tag value instead of throwing.
-            item.DefaultTags.Add("TerminalId", terminal?.Id.ToString());
-            item.DefaultTags.Add("TerminalName", terminal?.Name);
+            options.DefaultTags.Add("TerminalId", terminal?.Id.ToString());
+            options.DefaultTags.Add("TerminalName", terminal?.Name);
 
             var terminalsGroup = PluginContext.Operations.GetHostTerminalsGroup();
-            item.DefaultTags.Add("TerminalsGroupId", terminalsGroup?.Id.ToString());
-            item.DefaultTags.Add("TerminalsGroupName", terminalsGroup?.Name);
+            options.DefaultTags.Add("TerminalsGroupId", terminalsGroup?.Id.ToString());
+            options.DefaultTags.Add("TerminalsGroupName", terminalsGroup?.Name);
 
             var restaurant = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", restaurant?.Name);
-            item.DefaultTags.Add("DepartmentCode", restaurant?.DepartmentCode);
-            item.DefaultTags.Add("CompanyName", restaurant?.CompanyName);
-            item.DefaultTags.Add("DepartmentId", restaurant?.DepartmentId.ToString());
+            options.DefaultTags.Add("RestaurantName", restaurant?.Name);
+            options.DefaultTags.Add("DepartmentCode", restaurant?.DepartmentCode);
+            options.DefaultTags.Add("CompanyName", restaurant?.CompanyName);
+            options.DefaultTags.Add("DepartmentId", restaurant?.DepartmentId.ToString());
         }
 
         public void Dispose()
